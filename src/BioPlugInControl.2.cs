@@ -833,7 +833,7 @@ namespace SOLNOTO.BioPlugIn
                         int pad = (_acttiveXImage.iWidth * 3 + 3) & ~3;
                         fixed (byte* map = &_acttiveXImage.fpImageData[0])
                         {
-                           myImage = new Bitmap(_acttiveXImage.iWidth, _acttiveXImage.iHeight, pad, System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(map));
+                           myImage = new Bitmap(_acttiveXImage.iWidth, _acttiveXImage.iHeight, pad, System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(map)).Clone(new Rectangle(0, 0, _acttiveXImage.iWidth, _acttiveXImage.iHeight), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                            _capturedOriginalImage = myImage;
                            Image.GetThumbnailImageAbort myCallBack = null;
                            myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);

@@ -120,7 +120,7 @@ namespace SOLNOTO.BioPlugIn
 
         /// <summary>
         /// Maps a reply message number to its action code; numbers not listed, and the numbers
-        /// mapped to "", both yield "", so callers cannot tell them apart.
+        /// 33799 to 33802 that are mapped to "", both yield "", so callers cannot tell them apart.
         /// </summary>
         public static string GetActionFromMessage( ref Message m)
         {
@@ -137,8 +137,8 @@ namespace SOLNOTO.BioPlugIn
             msgToAction.Add(33795, "RSN");
             msgToAction.Add(33796, "CNFN");
 
-            msgToAction.Add(33797, "");
-            msgToAction.Add(33798, "" );
+            msgToAction.Add(33797, "CHKID");
+            msgToAction.Add(33798, "CACHE");
             msgToAction.Add(33799, "");
             msgToAction.Add(33800, "");
             msgToAction.Add(33801, "");
