@@ -43,7 +43,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         [InlineData("VerifyQuickU", "VQU")]
         public void Verify_RaisesOnScanThenOnVerification(string method, string action)
         {
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Expect(method + " 1001", "OnScan: " + action + "|1001", "OnVerification: MATCH|1001");
         }
 
@@ -53,16 +53,14 @@ namespace SOLNOTO.BioPlugIn.Tests
         [InlineData("StartActiveIdentification 7", "IS|7")]
         public void Identify_RaisesOnScanThenOnIdentification(string call, string prompt)
         {
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Expect(call, "OnScan: " + prompt, "OnIdentification: 1001");
         }
 
         [Fact]
         public void StopActiveIdentification_SendsIsMinusOne()
         {
-            Call("StopActiveIdentification");
-            Pump(() => Requests.Contains("IS -1"));
-            Assert.Contains("IS -1", Requests);
+            Sends("StopActiveIdentification", "IS -1");
         }
 
         [Theory]
@@ -74,21 +72,21 @@ namespace SOLNOTO.BioPlugIn.Tests
         [InlineData("UpdateSinglePrintShortU", "USLU")]
         public void Update_RaisesOnScanThenOnRegistration(string method, string action)
         {
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Expect(method + " 1001", "OnScan: " + action + "|1001", "OnRegistration: OK|1001");
         }
 
         [Fact]
         public void DeletePrint_RaisesOnDelete()
         {
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Expect("DeletePrint 1001", "OnDelete: OK|1001");
         }
 
         [Fact]
         public void ChangeID_RaisesOnChange()
         {
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Expect("ChangeID 1001 1002", "OnChange: OK|1002");
         }
 
@@ -116,9 +114,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         public void SetDefaultFingerAndSuppressErrorMessages_ReachTheEngine()
         {
             Expect("SetDefaultFinger 2 7", "OnConfiguration: 2,7");
-            Call("SuppressErrorMessages");
-            Pump(() => Requests.Contains("MSGOFF 0"));
-            Assert.Contains("MSGOFF 0", Requests);
+            Sends("SuppressErrorMessages", "MSGOFF 0");
         }
 
         [Fact]
@@ -130,7 +126,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         [Fact]
         public void RefreshCache_RaisesOnCache()
         {
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Expect("RefreshCache", "OnCache: 1");
         }
 
@@ -142,7 +138,7 @@ namespace SOLNOTO.BioPlugIn.Tests
             string file = Path.GetTempFileName();
             Expect("SetEngineType " + engine, "OnConfiguration: " + engine);
             Call("SetImageDisplayMode");
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Call("SaveAsBitmap " + file);
             Assert.Equal(new Size(170, 204), Control.BackgroundImage.Size);
             using (Image saved = Image.FromFile(file))
@@ -172,9 +168,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         [Fact]
         public void CancelRegistrationRequest_SendsCE()
         {
-            Call("CancelRegistrationRequest");
-            Pump(() => Requests.Contains("CE 0"));
-            Assert.Contains("CE 0", Requests);
+            Sends("CancelRegistrationRequest", "CE 0");
         }
     }
 }

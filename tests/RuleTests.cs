@@ -72,7 +72,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         {
             string file = Path.GetTempFileName();
             File.Delete(file);
-            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+            Enrol();
             Call("SaveAsImage " + file + " " + format + " 192");
             Assert.False(File.Exists(file));
 

@@ -125,6 +125,20 @@ namespace SOLNOTO.BioPlugIn.Tests
             Assert.Equal(0, MessageBoxes);
         }
 
+        /// <summary>Enrols 1001, the ID that the tests act on.</summary>
+        public void Enrol()
+        {
+            Expect("RegisterPrint 1001", "OnScan: E|1001", "OnRegistration: OK|1001");
+        }
+
+        /// <summary>Makes a call that has no reply and asserts that the engine got its request.</summary>
+        public void Sends(string call, string request)
+        {
+            Call(call);
+            Pump(() => Requests.Contains(request));
+            Assert.Contains(request, Requests);
+        }
+
         /// <summary>Makes the call and asserts that it shows a message box and sends nothing.</summary>
         public void Refused(string call)
         {
