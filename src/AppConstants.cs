@@ -42,8 +42,8 @@ namespace SOLNOTO.BioPlugIn
         /// Returned for WM_NCHITTEST so mouse input passes to the window underneath.
         /// </summary>
         internal const int HTTRANSPARENT = -1;
-        internal const int S_OK = 1;
-        internal const int ERROR_SUCCESS = 1;
+        internal const int S_OK = 0;
+        internal const int ERROR_SUCCESS = 0;
 
         /// <summary>
         /// All processes must use this exact string to refer to the same message.

@@ -541,7 +541,6 @@ namespace SOLNOTO.BioPlugIn
          if (ID.Length < 1)
          {
             ID = "!!NULL!!";
-            return;
          }
          ProcessRequest("SETNOMATCH", ID);
       }
@@ -594,6 +593,7 @@ namespace SOLNOTO.BioPlugIn
                Image saveImage = ResizeImage(_capturedOriginalImage, saveImageSize, resolution);
                ImageFormat saveImgFormat = GetMyImageFormat(FileFormatNo);
                saveImage.Save(FileName, saveImgFormat);
+               saveImage.Dispose();
             }
          }
          catch (Exception ex)
@@ -641,7 +641,10 @@ namespace SOLNOTO.BioPlugIn
          RegistryKey key;
          String inipath = new string(new char[100]);
          key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\solnoto");
-         inipath = key.GetValue("ClientINI").ToString();
+         if (key == null)
+            return false;
+         inipath = Convert.ToString(key.GetValue("ClientINI"));
+         key.Close();
          if (inipath.Contains("client.ini"))
             return true;
          return false;
@@ -674,6 +677,7 @@ namespace SOLNOTO.BioPlugIn
             if (m.Msg == 132)
             {
                m.Result = new IntPtr(-1);
+               return;
             }
             StringBuilder CallBackID = new StringBuilder(MAX_NAME);
             string Action = CallBackID.ToString();
@@ -834,6 +838,8 @@ namespace SOLNOTO.BioPlugIn
                         fixed (byte* map = &_acttiveXImage.fpImageData[0])
                         {
                            myImage = new Bitmap(_acttiveXImage.iWidth, _acttiveXImage.iHeight, pad, System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(map)).Clone(new Rectangle(0, 0, _acttiveXImage.iWidth, _acttiveXImage.iHeight), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                           if (_capturedOriginalImage != null)
+                              _capturedOriginalImage.Dispose();
                            _capturedOriginalImage = myImage;
                            Image.GetThumbnailImageAbort myCallBack = null;
                            myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
@@ -843,6 +849,8 @@ namespace SOLNOTO.BioPlugIn
                      {
                         System.IO.MemoryStream ms = new System.IO.MemoryStream(_acttiveXImage.pvImageData);
                         myImage = Image.FromStream(ms);
+                        if (_capturedOriginalImage != null)
+                           _capturedOriginalImage.Dispose();
                         _capturedOriginalImage = myImage;
                         Image.GetThumbnailImageAbort myCallBack = null;
                         myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
@@ -891,6 +899,8 @@ namespace SOLNOTO.BioPlugIn
                return false; // Unable to map view of file
             }
             _acttiveXImage = (ActXImageData)Marshal.PtrToStructure(_pBuf, this._acttiveXImage.GetType());
+            FileMappingNative.UnmapViewOfFile(_pBuf);
+            FileMappingNative.CloseHandle(hMap);
             return true;
          }
          catch

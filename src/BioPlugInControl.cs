@@ -59,6 +59,7 @@ namespace SOLNOTO.BioPlugIn
                             // The executable name is appended straight onto this value, so the
                             // stored install folder must end with a path separator.
                             sClientArgs = key.GetValue("ClientInstallDir").ToString();
+                            key.Close();
                             int iSize1 = sClientArgs.Length;
 
                             int iLog = ("client.ini").Length;
@@ -78,6 +79,8 @@ namespace SOLNOTO.BioPlugIn
                             {
                                 // Start-up is not awaited; the message box only gives the engine
                                 // time before the request is broadcast.
+                                ImportedDLL.CloseHandle(pi.hProcess);
+                                ImportedDLL.CloseHandle(pi.hThread);
                                 MessageBox.Show("Biometric engine is being started.\nPlease click on the \"OK\" button to proceed.",
                                     "Starting Biometric Client.", MessageBoxButtons.OK);
                             }

@@ -7,7 +7,8 @@
      every top-level window.
    - Global atoms are X atoms, shared by all processes; RegisterWindowMessage is 0xC000 + atom.
    - A named file mapping is POSIX shared memory ("/" + the name, each '\' turned into '.'); its
-     handle is the descriptor + 1, so 0 stays "failed".
+     handle is the descriptor + 1, so 0 stays "failed". Each view's size is kept for
+     UnmapViewOfFile.
    - CreateProcess starts the program with posix_spawn. */
 #include "win32.h"
 #include <X11/Xlib.h>
@@ -23,6 +24,10 @@
 extern char **environ;
 static Display *display;
 static unsigned last_error;
+static struct {
+    void *view;
+    size_t size;
+} views[64];
 
 static int fail(unsigned code)
 {
@@ -138,6 +143,7 @@ void *MapViewOfFile(intptr_t mapping, unsigned access, unsigned offset_high, uns
 {
     struct stat status;
     void *view;
+    int i = 0;
     if (size == 0 && fstat(mapping - 1, &status) == 0)
         size = status.st_size;
     view = mmap(NULL, size, PROT_READ | (access & FILE_MAP_WRITE ? PROT_WRITE : 0), MAP_SHARED,
@@ -146,7 +152,22 @@ void *MapViewOfFile(intptr_t mapping, unsigned access, unsigned offset_high, uns
         fail(ERROR_ACCESS_DENIED);
         return NULL;
     }
+    while (i < 63 && views[i].view)
+        i++;
+    views[i].view = view;
+    views[i].size = size;
     return view;
+}
+
+int UnmapViewOfFile(void *view)
+{
+    int i;
+    for (i = 0; i < 64; i++)
+        if (view && views[i].view == view) {
+            views[i].view = NULL;
+            return munmap(view, views[i].size) == 0;
+        }
+    return fail(ERROR_INVALID_ADDRESS);
 }
 
 int CloseHandle(intptr_t handle)

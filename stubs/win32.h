@@ -12,6 +12,7 @@
 #define ERROR_FILE_NOT_FOUND 2
 #define ERROR_ACCESS_DENIED 5
 #define ERROR_ALREADY_EXISTS 183
+#define ERROR_INVALID_ADDRESS 487
 
 unsigned GetLastError(void);
 unsigned RegisterWindowMessage(const char *name);
@@ -24,5 +25,6 @@ intptr_t CreateFileMapping(intptr_t file, void *attributes, unsigned protect, un
 intptr_t OpenFileMapping(unsigned access, int inherit, const char *name);
 void *MapViewOfFile(intptr_t mapping, unsigned access, unsigned offset_high, unsigned offset_low,
                     size_t size);
+int UnmapViewOfFile(void *view);
 int CloseHandle(intptr_t handle);
 #endif

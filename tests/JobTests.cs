@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using Xunit;
@@ -103,6 +104,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         [InlineData("SetServerInfo localhost 8080", "GetServerInfo", "localhost:8080")]
         [InlineData("SetLocationID 7", "GetLocationID", "7")]
         [InlineData("SetNoMatchFoundValue none", "GetNoMatchFoundValue", "none")]
+        [InlineData("SetNoMatchFoundValue ", "GetNoMatchFoundValue", "!!NULL!!")]
         [InlineData("SetEngineType PV", "GetEngineType", "PV")]
         public void Setting_IsSetThenGot(string set, string get, string value)
         {
@@ -144,6 +146,12 @@ namespace SOLNOTO.BioPlugIn.Tests
             using (Image saved = Image.FromFile(file))
                 Assert.Equal(new Size(width, height), saved.Size);
             File.Delete(file);
+
+            // The image mapping is neither mapped nor held open once the image is read.
+            string process = "/proc/" + Process.GetCurrentProcess().Id;
+            Assert.DoesNotContain("ActXImageData", File.ReadAllText(process + "/maps"));
+            Process handles = Process.Start(new ProcessStartInfo("find", process + "/fd -lname *ActXImageData") { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Equal("", handles.StandardOutput.ReadToEnd());
         }
 
         [Fact]

@@ -88,14 +88,29 @@ namespace SOLNOTO.BioPlugIn.Tests
         }
 
         [Fact]
-        public void IsClientInstalled_IsFalseWhenClientININamesNoClientIni()
+        public void IsClientInstalled_IsFalseWhenClientININamesNoClientIniOrIsMissing()
         {
             RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\solnoto");
-            object ini = key.GetValue("ClientINI");
-            key.SetValue("ClientINI", "/nowhere/client.txt");
-            string installed = Call("IsClientInstalled");
-            key.SetValue("ClientINI", ini);
-            Assert.Equal("IsClientInstalled: False", installed);
+            object dir = key.GetValue("ClientInstallDir"), ini = key.GetValue("ClientINI");
+            string[] installed = new string[3];
+            try
+            {
+                key.SetValue("ClientINI", "/nowhere/client.txt");
+                installed[0] = Call("IsClientInstalled");
+                key.DeleteValue("ClientINI");
+                installed[1] = Call("IsClientInstalled");
+                key.Close();
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\solnoto");
+                installed[2] = Call("IsClientInstalled");
+            }
+            finally
+            {
+                key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\solnoto");
+                key.SetValue("ClientInstallDir", dir);
+                key.SetValue("ClientINI", ini);
+                key.Close();
+            }
+            Assert.Equal(new[] { "IsClientInstalled: False", "IsClientInstalled: False", "IsClientInstalled: False" }, installed);
         }
 
         [Theory]
