@@ -1,259 +1,920 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using System.Reflection;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.IO;
+using SOLNOTO.Utils;
 using Microsoft.Win32;
-using SOLNOTO.BioPlugIn;
+using System.Drawing.Imaging;
+
 
 namespace SOLNOTO.BioPlugIn
 {
-    /// <summary>
-    /// Starts the biometric engine when needed, sends requests to it by broadcast, and registers
-    /// this control for COM.
-    /// </summary>
-    public class ProcessOperaton
+   [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]
+   [ProgId("Dendrite.WebForce.MMP.Web.OurActiveX")]
+   [Guid("2E95E51D-678E-4955-ABED-FB85D6369ABF")]
+
+    public class BioPlugInControl : UserControl
     {
-        public static void DoProcess(BioPlugInControl bpcThis, int S_OK, string m_action, string registrationNo, String errorMessage, int HWND_BROADCAST, uint uidSentMessage)
-        {
-            try
+        public delegate void PropertyChangeHandler(object sender, PropertyChangeEventArgs data);
+        public delegate void OnIdentificationHandler(object sender, OnIdentificationEventArgs data);
+        public delegate void OnRegistrationHandler(object sender, OnRegistrationEventArgs data);
+        public delegate void OnVerificationHandler(object sender, OnVerificationEventArgs data);
+        public delegate void OnScannerStatusHandler(object sender, OnScannerStatusEventArgs data);
+        public delegate void OnDeleteHandler(object sender, OnDeleteEventArgs data);
+        public delegate void OnChangeHandler(object sender, OnChangeEventArgs data);
+        public delegate void OnConfigurationHandler(object sender, OnConfigurationEventArgs data);
+        public delegate void OnScanHandler(object sender, OnScanEventArgs data);
+        public delegate void OnCacheHandler(object sender, OnCacheEventArgs data);
+        string _errorMessage = string.Empty;
+        ActXImageData _acttiveXImage = new ActXImageData();
+        IntPtr _pBuf = IntPtr.Zero;
+        List<IntPtr> _windowsMessages = new List<IntPtr>();
+        System.ComponentModel.IContainer components;
+      public UInt32 SentMessage;
+      public UInt32 ScanMessage;
+      #region Enabling Screening for .Net and C#
+
+      protected override void Dispose(bool disposing)
+      {
+         if (disposing && (components != null))
+         {
+            components.Dispose();
+         }
+         base.Dispose(disposing);
+      }
+      /// Required method for Designer support - do not modify
+      /// the contents of this method with the code editor.
+      private void InitializeComponent()
+      {
+         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BioPlugInControl));
+         this.SuspendLayout();
+         this.AccessibleName = "";
+         this.AllowDrop = true;
+         this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+         this.AutoSize = true;
+         this.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImageFP")));
+         this.DoubleBuffered = true;
+         this.Name = "BioPlugInCtrl";
+         this.Size = new System.Drawing.Size(170,204);
+         this.ResumeLayout(false);
+
+         _defaultImageFP = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImageFP")));
+         _defaultImageFV = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImageFV")));
+         _defaultImagePV = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImagePV")));
+
+      }
+      #endregion
+      #region "MMP Properties"
+      private System.Drawing.Image _defaultImageFP;
+      private System.Drawing.Image _defaultImageFV;
+      private System.Drawing.Image _defaultImagePV;
+      private System.Drawing.Image _capturedOriginalImage;
+      private Boolean _backroundSetComplete = false;
+      private string result;
+      private bool showImage = false;
+
+      public String Result
+      {
+         get
+         {
+            return this.result;
+         }
+         set
+         {
+            this.result = value;
+         }
+      }
+
+
+
+      bool ShowImage
+      {
+         get
+         {
+            return this.showImage;
+         }
+         set
+         {
+            this.showImage = value;
+         }
+
+      }
+      #endregion
+      #region "MMP Events"
+      //Generic Event Raiser for OnPropertyChange notifications
+      public event PropertyChangeHandler OnPropertyChange = null;
+      protected void PropertyChanged(Object sender, PropertyChangeEventArgs data)
+      {
+         if (OnPropertyChange != null)
+            this.OnPropertyChange(this, data);
+      }
+      //Generic Event Raiser for OnIdentification notifications
+      public event OnIdentificationHandler OnIdentification = null;
+      protected void Identified(Object sender, OnIdentificationEventArgs data)
+      {
+         if (OnIdentification != null)
+         {
+            this.OnIdentification(this, data);
+            this.OnPaint(null);
+         }
+      }
+
+      //Generic Event Raiser for OnRegistration notifications
+      public event OnRegistrationHandler OnRegistration = null;
+      protected void Registered(Object sender, OnRegistrationEventArgs data)
+      {
+         if (OnRegistration != null)
+         {
+            this.OnRegistration(this, data);
+         }
+      }
+      //Generic Event Raiser for OnVerification notifications
+      public event OnVerificationHandler OnVerification = null;
+      protected void Verified(Object sender, OnVerificationEventArgs data)
+      {
+         if (OnVerification != null)
+         {
+            this.Invalidate();
+            this.OnVerification(this, data);
+            this.Invalidate();
+         }
+      }
+      //Generic Event Raiser for OnScannerStatus notifications
+      public event OnScannerStatusHandler OnScannerStatus = null;
+      protected void ScannerStatusReceived(Object sender, OnScannerStatusEventArgs data)
+      {
+         if (OnScannerStatus != null)
+            this.OnScannerStatus(this, data);
+      }
+      //Generic Event Raiser for OnDelete notifications
+      public event OnDeleteHandler OnDelete = null;
+      protected void Deleted(Object sender, OnDeleteEventArgs data)
+      {
+         if (OnDelete != null)
+            this.OnDelete(this, data);
+      }
+      //Generic Event Raiser for OnChange notifications
+      public event OnChangeHandler OnChange = null;
+      protected void Changed(Object sender, OnChangeEventArgs data)
+      {
+         if (OnChange != null)
+            this.OnChange(this, data);
+      }
+      //Generic Event Raiser for OnConfiguration notifications
+      public event OnConfigurationHandler OnConfiguration = null;
+      protected void Configured(Object sender, OnConfigurationEventArgs data)
+      {
+         if (OnConfiguration != null)
+            this.OnConfiguration(this, data);
+      }
+      //Generic Event Raiser for OnScan notifications
+      public event OnScanHandler OnScan = null;
+      protected void Scaned(Object sender, OnScanEventArgs data)
+      {
+         if (OnScan != null)
+            this.OnScan(this, data);
+      }
+      //Generic Event Raiser for OnCache notifications
+      public event OnCacheHandler OnCache = null;
+      protected void Cached(Object sender, OnCacheEventArgs data)
+      {
+         if (OnCache != null)
+            this.OnCache(this, data);
+      }
+      #endregion
+
+      //Control Constructor
+      public BioPlugInControl()
+      {
+         InitializeComponent();
+         this.SentMessage = ImportedDLL.RegisterWindowMessage("e-Vigilance PlugIN");
+         this._windowsMessages.Add(new IntPtr((long)ImportedDLL.RegisterWindowMessage("WM_SCANNERSTATUS")));
+         try
+         {
+            SetDefaultImage();
+         }
+         catch
+         {
+
+         }
+         if (!this._backroundSetComplete)
+         {
+            this.BackgroundImage = _defaultImageFP;
+         }
+      }
+      private void SetDefaultImage()
+      {
+         this.GetEngineType();
+         this.OnConfiguration += new OnConfigurationHandler(this.ConfigurationFound);
+      }
+      //Property Changed Event Handler 
+      public void ConfigurationFound(object sender, OnConfigurationEventArgs data)
+      {
+         if (data.PropertyName == "Result")
+         {
+            string result = (string)data.Result;
+            if (result.Contains("FP"))
             {
-                Microsoft.Win32.RegistryKey key;
+               this.BackgroundImage = _defaultImageFP;
+               this._backroundSetComplete = true;
+            }
+            else if (result.Contains("FV"))
+            {
+               this.BackgroundImage = _defaultImageFV;
+               this._backroundSetComplete = true;
+            }
+            else if (result.Contains("PV"))
+            {
+               this.BackgroundImage = _defaultImagePV;
+               this._backroundSetComplete = true;
+            }
+         }
+      }
+      private void ProcessRequest(string action, string ID)
+      {
+         try
+         {
+            if (this.Handle == IntPtr.Zero)
+               this.CreateControl();
+            SOLNOTO.BioPlugIn.ProcessOperaton.DoProcess(this, 1, action, ID, _errorMessage, 65535, this.SentMessage);
+         }
+         catch (Exception ex)
+         {
+            System.Windows.Forms.MessageBox.Show(ex.Message);
+         }
+      }
 
-                IntPtr hIdentifyMWnd = IntPtr.Zero;
-                string strRegData = string.Empty;
 
-                //Assign value to m_MapperWindow to get the handle.
-                String mapperWindow = "{532405FD-4DCB-499f-A4BA-3176781344C1}";
-                // Access value 4 asks for read access to the named mapping.
-                IntPtr m_MapperWindow = ImportedDLL.OpenFileMapping(4, false, mapperWindow);
+	  public void IsRegistered(string ID)
 
-                string ick = Convert.ToString(System.Guid.NewGuid());
-                int lastError = Marshal.GetLastWin32Error();
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("CHKID", ID);
+      }
+      public void RegisterPrint(string ID)
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("E", ID);
+      }
+      public void RegisterSinglePrint(string ID)
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("ES", ID);
+      }
 
-                // The engine is skipped only for "IS" with registration number "-1" and for "CE";
-                // every other action first makes sure the engine is running.
-                if (m_action != "IS" || registrationNo != "-1")
-                {
-                    if ((m_action == "CE") != true)
-                    {
-                        // A zero handle means the named mapping could not be opened, which is
-                        // taken to mean the engine is not running yet, so it is started here.
-                        if (m_MapperWindow == IntPtr.Zero)
+      public void RegisterPrintShort(string ID)
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("EL", ID);
+      }
+
+      public void RegisterSinglePrintShort(string ID)
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("ESL", ID);
+      }
+      public void RegisterSinglePrintShortU(string ID)
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("ESLU", ID);
+      }
+      public void RegisterSinglePrintU(string ID)
+      {
+         if (ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("ESU", ID);
+      }
+      public void VerifyPrint(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("V", ID);
+      }
+
+      public void VerifyQuick(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("VQ", ID);
+      }
+
+      public void VerifySinglePrint(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("VS", ID);
+      }
+
+      public void VerifyQuickU(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("VQU", ID);
+      }
+      public void Identify()
+      {
+         ProcessRequest("I", " ");
+      }
+      public void IdentifyQuick(string Location)
+      {
+         ProcessRequest("IQ", Location);
+      }
+      public void StartActiveIdentification(string Location)
+      {
+         ProcessRequest("IS", Location);
+      }
+      public void StopActiveIdentification()
+      {
+         ProcessRequest("IS", "-1");
+      }
+      public void DeletePrint(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("D", ID);
+      }
+
+
+	  public void UpdatePrint(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("U", ID);
+      }
+
+      public void UpdatePrintShort(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("UL", ID);
+      }
+      public void UpdateSinglePrint(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("US", ID);
+      }
+
+      public void UpdateSinglePrintShort(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("USL", ID);
+      }
+      public void UpdateSinglePrintU(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("USU", ID);
+      }
+
+      public void UpdateSinglePrintShortU(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("USLU", ID);
+      }
+      public void ChangeID(string Old_ID, string New_ID)
+      {
+
+         if (Old_ID.Contains("|") || New_ID.Contains("|"))
+         {
+            System.Windows.Forms.MessageBox.Show("Illegal charecter \"|\" detected in ID");
+            return;
+         }
+
+         if (Old_ID.Length < 1 || New_ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         string ID = Old_ID + "||||" + New_ID;
+         ProcessRequest("C", ID);
+      }
+      public void GetServerInfo()
+      {
+         ProcessRequest("GETIP", "0");
+      }
+      public void SetServerInfo(string IP, int Port)
+      {
+         try
+         {
+            if (IP.Length < 1)
+            {
+               System.Windows.Forms.MessageBox.Show("Incorrect server address entered");
+               return;
+            }
+            if (Port < 1 || Port > 65535)
+            {
+               System.Windows.Forms.MessageBox.Show("Invalid port number entered.");
+               return;
+            }
+            string Address = IP + ":" + Port.ToString();
+            ProcessRequest("IP", Address);
+         }
+         catch
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect server address entered");
+            return;
+         }
+      }
+      public void GetLocationID()
+      {
+         ProcessRequest("GETLOC", "0");
+      }
+      public void SetLocationID(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("SETLOC", ID);
+      }
+      public void GetNoMatchFoundValue()
+      {
+
+         ProcessRequest("GETNOMATCH", "0");
+      }
+      public void SetNoMatchFoundValue(string ID)
+      {
+         if (ID.Length < 1)
+         {
+            ID = "!!NULL!!";
+         }
+         ProcessRequest("SETNOMATCH", ID);
+      }
+      public void RefreshCache()
+      {
+         ProcessRequest("CACHE", "0");
+      }
+
+      public void GetScannerStatus()
+      {
+         ProcessRequest("SS", "0");
+      }
+      public void GetScannerCount()
+      {
+         ProcessRequest("SC", "0");
+      }
+      public void GetScannerList()
+      {
+         ProcessRequest("SL", "-1");
+      }
+	  public void SetImageDisplayMode()
+      {
+         this.ShowImage = true;
+      }
+
+      public void SaveAsBitmap(String strSaveAsFileName)
+      {
+         if (ShowImage == true && _capturedOriginalImage != null)
+         {
+            _capturedOriginalImage.Save(strSaveAsFileName);
+         }
+      }
+      /**
+       * SaveAsImage: Save the capture image in the respective format to sppecified file name.
+       * FileName - Specify the name with which the image need to be saved.
+       * FileFormatNo - Specify the image format in which the image need to be saved. Pass any one of the return values from enum ImageFileFormats.
+       * resolution - Required resolution/dpi for the image to be save.
+       **/
+	  public void SaveAsImage(string FileName, short FileFormatNo, short resolution)
+      {
+         try
+         {
+            if (ShowImage == true && _capturedOriginalImage != null)
+            {
+               int resizeHeight = (int)((double)_acttiveXImage.iHeight * ((double)resolution/96));
+               int resizeWidth =  (int)((double)_acttiveXImage.iWidth * ((double)resolution/96));
+               Size saveImageSize = new Size();
+               saveImageSize.Height = resizeHeight;
+               saveImageSize.Width = resizeWidth;
+               Image saveImage = ResizeImage(_capturedOriginalImage, saveImageSize, resolution);
+               ImageFormat saveImgFormat = GetMyImageFormat(FileFormatNo);
+               saveImage.Save(FileName, saveImgFormat);
+               saveImage.Dispose();
+            }
+         }
+         catch (Exception ex)
+         {
+            System.Windows.Forms.MessageBox.Show("Image Save Failed:" + ex.Message);
+         }
+      }
+
+
+	  public void SuppressErrorMessages()
+      {
+         ProcessRequest("MSGOFF", "0");
+      }
+
+      public void SetDefaultFinger(Int32 intLeftFingerID, Int32 intRightFingerID)
+      {
+         string msFingers = intLeftFingerID + "," + intRightFingerID;
+         ProcessRequest("SETDF", msFingers);
+      }
+      public void SetEngineType(String ID)
+      {
+         if (ID.Length < 1)
+         {
+            System.Windows.Forms.MessageBox.Show("Incorrect parameters entered");
+            return;
+         }
+         ProcessRequest("ENGINE", ID);
+      }
+
+      public void GetEngineType()
+      {
+         ProcessRequest("GET", "0");
+      }
+
+      public void GetAvailableEngines()
+      {
+         ProcessRequest("GAE", "0");
+      }      
+      public uint GetLastError()
+      {
+         return FileMappingNative.GetLastError();
+      }
+      public bool IsClientInstalled()
+      {
+         RegistryKey key;
+         String inipath = new string(new char[100]);
+         key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\solnoto");
+         if (key == null)
+            return false;
+         inipath = Convert.ToString(key.GetValue("ClientINI"));
+         key.Close();
+         if (inipath.Contains("client.ini"))
+            return true;
+         return false;
+      }
+      public bool IsClientRunning()
+      {
+         IntPtr hMMF = ImportedDLL.OpenFileMapping(ImportedDLL.FILE_MAP_READ, false, "{532405FD-4DCB-499f-A4BA-3176781344C1}");
+         if (hMMF == IntPtr.Zero)
+         {
+            ImportedDLL.CloseHandle(hMMF);
+            return false;
+         }
+         else
+         {
+            ImportedDLL.CloseHandle(hMMF);
+            return true;
+         }
+      }
+      public void CancelRegistrationRequest()
+      {
+         ProcessRequest("CE", "0");
+      }
+      #region "Handleing Windows Messages"
+      //Overridden wndProc to intervene windows messages   
+      protected override void WndProc(ref Message m)
+      {
+         try
+         {
+            const int MAX_NAME = 100;
+            if (m.Msg == 132)
+            {
+               m.Result = new IntPtr(-1);
+               return;
+            }
+            StringBuilder CallBackID = new StringBuilder(MAX_NAME);
+            string Action = CallBackID.ToString();
+            string msgInHex = m.Msg.ToString();
+            double x;
+            bool Converted = double.TryParse(msgInHex, out x);
+            if (Converted)
+               Action = SOLNOTO.BioPlugIn.ProcessOperaton.GetActionFromMessage(ref m);
+            StringBuilder name;
+            switch (Action)
+            {
+               case "SS":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.ScannerStatusReceived(this, new OnScannerStatusEventArgs("Result", this.result));
+                  break;              
+               case "E":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Registered(this, new OnRegistrationEventArgs("Result", this.result));
+                  SetImageDisplay();
+                  break;
+               case "V":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Verified(this, new OnVerificationEventArgs("Result", this.result));
+                  SetImageDisplay();
+                  break;
+               case "I":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Identified(this, new OnIdentificationEventArgs("Result", this.result));
+                  SetImageDisplay();                 
+                  break;
+               case "D":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Deleted(this, new OnDeleteEventArgs("Result", this.result));
+                  break;
+               case "C":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Changed(this, new OnChangeEventArgs("Result", this.result));
+                  break;
+               case "CNFN":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Configured(this, new OnConfigurationEventArgs("Result", this.result));
+                  break;
+               case "RSN":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Scaned(this, new OnScanEventArgs("Result", this.result));
+                  break;
+               case "CHKID":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Registered(this, new OnRegistrationEventArgs("Result", this.result));
+                  break;
+               case "CACHE":
+                  name = new StringBuilder(MAX_NAME);
+                  ImportedDLL.GlobalGetAtomName(m.LParam, name, MAX_NAME);
+                  this.result = name.ToString();
+                  this.Cached(this, new OnCacheEventArgs("Result", this.result));
+                  break;
+            }
+            base.WndProc(ref m);
+         }
+         catch (Exception e)
+         {
+            System.Windows.Forms.MessageBox.Show("WndProc: " + e.Message);
+         }
+      }
+      #endregion
+
+      private ImageFormat GetMyImageFormat(short FileFormatNo)
+      {
+         ImageFormat imgFormat = ImageFormat.Bmp;
+         try
+         {
+            switch (FileFormatNo)
+            {
+               case (short)ImageFileFormats.ImageFileFormatJPG: imgFormat = ImageFormat.Jpeg;
+                  break;
+               case (short)ImageFileFormats.ImageFileFormatPng: imgFormat = ImageFormat.Png;
+                  break;
+               case (short)ImageFileFormats.ImageFileFormatGif: imgFormat = ImageFormat.Gif;
+                  break;
+               case (short)ImageFileFormats.ImageFileFormatTiff: imgFormat = ImageFormat.Tiff;
+                  break;
+               case (short)ImageFileFormats.ImageFileFormatBmp: imgFormat = ImageFormat.Bmp;
+                  break;
+               default: imgFormat = ImageFormat.Bmp;
+                  break;
+            }
+         }
+         catch
+         {
+         }
+         return imgFormat;
+      }
+      private Image ResizeImage(Image imgToResize, Size size,short shortResolution)
+      {
+         try
+         {
+            int sourceWidth = imgToResize.Width;
+            int sourceHeight = imgToResize.Height;
+            float nPercent = 0;
+            float nPercentW = 0;
+            float nPercentH = 0;
+            if (sourceHeight < 1 || sourceWidth < 1)
+               return null;
+            nPercentW = ((float)size.Width / (float)sourceWidth);
+            nPercentH = ((float)size.Height / (float)sourceHeight);
+            if (nPercentH < nPercentW)
+               nPercent = nPercentH;
+            else
+               nPercent = nPercentW;
+            int destWidth = (int)(sourceWidth * nPercent);
+            int destHeight = (int)(sourceHeight * nPercent);
+            System.Drawing.Bitmap b = new Bitmap(destWidth, destHeight);
+            b.SetResolution((float)shortResolution,(float)shortResolution);
+            Graphics g = Graphics.FromImage((Image)b);
+            g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+            // Draw image with new width and height
+            g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
+            g.Dispose();
+            return (Image)b;
+         }
+         catch
+         {
+            return null;
+         }
+      }
+      private unsafe void SetImageDisplay()
+      {
+         try
+         {
+            if (this.ShowImage == true)
+            {
+               if (InitializeBioImage() == true)
+               {
+                  if ((char)_acttiveXImage.pvImageData[0] != '\0' || (char)_acttiveXImage.fpImageData[0] != '\0')
+                  {
+                     System.Drawing.Image myImage = null;
+                     if (_acttiveXImage.engineType == 15)
+                     {
+                        int pad = (_acttiveXImage.iWidth * 3 + 3) & ~3;
+                        fixed (byte* map = &_acttiveXImage.fpImageData[0])
                         {
-                            //Start the client
-                            String sClientArgs = new string('\0', 100);
-                            StartUpInfo si = new StartUpInfo();
-                            ProcessInformation pi = new ProcessInformation();
-
-                            si.cb = Marshal.SizeOf(si);
-                            // Flag 0x00000001 makes CreateProcess honour wShowWindow, and show
-                            // value 6 starts the engine minimized.
-                            si.dwFlags = 0x00000001;
-                            si.wShowWindow = (short)6;
-
-
-                            key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\solnoto");
-
-                            // The executable name is appended straight onto this value, so the
-                            // stored install folder must end with a path separator.
-                            sClientArgs = key.GetValue("ClientInstallDir").ToString();
-                            key.Close();
-                            int iSize1 = sClientArgs.Length;
-
-                            int iLog = ("client.ini").Length;
-                            String sapp = sClientArgs;
-                            sapp += ("SolnotoPlugIn.exe");
-
-                            bool ret = ImportedDLL.CreateProcess(sapp, null, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero,
-                  null, ref si, out pi);
-                            lastError = Marshal.GetLastWin32Error();
-
-                            if (ret == false)
-                            {
-                                MessageBox.Show("Failed to start the Biometric engine.\nPlease check with your system administrator.",
-                                "Starting Biometric Client.", MessageBoxButtons.OK);
-                            }
-                            else
-                            {
-                                // Start-up is not awaited; the message box only gives the engine
-                                // time before the request is broadcast.
-                                ImportedDLL.CloseHandle(pi.hProcess);
-                                ImportedDLL.CloseHandle(pi.hThread);
-                                MessageBox.Show("Biometric engine is being started.\nPlease click on the \"OK\" button to proceed.",
-                                    "Starting Biometric Client.", MessageBoxButtons.OK);
-                            }
+                           myImage = new Bitmap(_acttiveXImage.iWidth, _acttiveXImage.iHeight, pad, System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(map)).Clone(new Rectangle(0, 0, _acttiveXImage.iWidth, _acttiveXImage.iHeight), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                           if (_capturedOriginalImage != null)
+                              _capturedOriginalImage.Dispose();
+                           _capturedOriginalImage = myImage;
+                           Image.GetThumbnailImageAbort myCallBack = null;
+                           myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
                         }
-                        else
-                        {
-                            // The mapping was opened only as a running check, so its handle is
-                            // closed at once.
-                            ImportedDLL.CloseHandle(m_MapperWindow);
-                        }
-                    }
-                }
+                     }
+                     else if (_acttiveXImage.engineType == 13)
+                     {
+                        System.IO.MemoryStream ms = new System.IO.MemoryStream(_acttiveXImage.pvImageData);
+                        myImage = Image.FromStream(ms);
+                        if (_capturedOriginalImage != null)
+                           _capturedOriginalImage.Dispose();
+                        _capturedOriginalImage = myImage;
+                        Image.GetThumbnailImageAbort myCallBack = null;
+                        myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
 
-
-                //Handle pointer
-                hIdentifyMWnd = bpcThis.Handle;
-
-                IntPtr atom = ImportedDLL.GlobalAddAtom(registrationNo);
-                strRegData = m_action.ToString();
-                // The engine splits the action from the reply handle on this delimiter, so neither
-                // side may contain it.
-                strRegData += "[>REQID<]";//Delimiter
-                strRegData += hIdentifyMWnd.ToInt64().ToString();
-
-                IntPtr strAtom = ImportedDLL.GlobalAddAtom(strRegData);
-                errorMessage = "";
-
-                // Both atoms go out in one broadcast: lParam carries the registration number and
-                // wParam carries the action joined to this control's window handle, so the engine
-                // can post its reply back to this window.
-                ImportedDLL.SendNotifyMessage((IntPtr)(int)HWND_BROADCAST, uidSentMessage, strAtom, atom);
-
+                     }
+                     else if (_acttiveXImage.engineType == 14)
+                     {
+                        myImage = this._defaultImageFV;
+                     }
+                     this.BackgroundImage = myImage;
+                     _acttiveXImage.fpImageData[0] = (byte)0;
+                     _acttiveXImage.pvImageData[0] = (byte)0;
+                  }
+               }
             }
-            catch
+         }
+         catch (Exception e)
+         {
+            System.Windows.Forms.MessageBox.Show("SetImage: " + e.Message);
+         }
+      }
+
+      private bool InitializeBioImage()
+      {
+         try
+         {
+            string sUniqueName = "Local\\BioPlugin-ActXImageData";
+            IntPtr hMap = FileMappingNative.OpenFileMapping(FileMapAccess.FILE_MAP_ALL_ACCESS, false, sUniqueName);
+            if (hMap == IntPtr.Zero)
             {
-                throw;
-
+               return false;
             }
-        }
+            this._acttiveXImage.fpImageData = new byte[421792];
+            this._acttiveXImage.pvImageData = new byte[308278];
 
-        /// <summary>
-        /// Maps a reply message number to its action code; numbers not listed, and the numbers
-        /// 33799 to 33802 that are mapped to "", both yield "", so callers cannot tell them apart.
-        /// </summary>
-        public static string GetActionFromMessage( ref Message m)
-        {
-            // The table is rebuilt on every call, and Add throws on a duplicate key, so each
-            // message number may appear only once.
-            Dictionary<int, string> msgToAction = new Dictionary<int, string>();
-
-            msgToAction.Add(33788, "E");
-            msgToAction.Add(33789, "I");
-            msgToAction.Add(33790, "V");
-            msgToAction.Add(33791, "C");
-            msgToAction.Add(33792, "D");
-            msgToAction.Add(33793, "SS");
-            msgToAction.Add(33795, "RSN");
-            msgToAction.Add(33796, "CNFN");
-
-            msgToAction.Add(33797, "CHKID");
-            msgToAction.Add(33798, "CACHE");
-            msgToAction.Add(33799, "");
-            msgToAction.Add(33800, "");
-            msgToAction.Add(33801, "");
-            msgToAction.Add(33802, "");
-
-            if (msgToAction.ContainsKey(m.Msg))
+            this._acttiveXImage.iHeight = 0;
+            this._acttiveXImage.iWidth = 0;
+            this._acttiveXImage.ImageSize = 0;
+            this._acttiveXImage.iPadding = 0;
+            this._acttiveXImage.engineType = 0;
+            _pBuf = IntPtr.Zero;
+            _pBuf = FileMappingNative.MapViewOfFile(hMap, FileMapAccess.FILE_MAP_ALL_ACCESS, 0, 0, (uint)Marshal.SizeOf(this._acttiveXImage));
+            if (_pBuf == IntPtr.Zero)
             {
-                return msgToAction[m.Msg].ToString();
+               FileMappingNative.CloseHandle(hMap);
+               return false; // Unable to map view of file
             }
-
-            return "";
-            
-        }
-
-        /// <summary>
-        /// Called by COM registration; adds the Control subkey and a CodeBase value so the control
-        /// can be hosted as an ActiveX control.
-        /// </summary>
-        [ComRegisterFunction()]
-        public static void RegisterClass(string key)
-        {
-            // Strip HKEY_CLASSES_ROOT\ off of the incoming key as this is asumed by the register function.
-            try
-            {
-                StringBuilder sKey = new StringBuilder(key);
-                // The registration key arrives with the hive prefix, but Registry.ClassesRoot
-                // expects a path relative to that hive.
-                sKey.Replace(@"HKEY_CLASSES_ROOT\", "");
-
-            // Open the key and ad a Control SubKey.
-                RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(sKey.ToString(), true);
-                RegistryKey regSubKey = regKey.CreateSubKey("Control");
-                regSubKey.Close();
-
-            // Open the InProcServer32 SubKey and Add the Codebase as an incoming value.
-                RegistryKey regSubKey2 = regKey.OpenSubKey("InprocServer32", true);
-                regSubKey2.SetValue("CodeBase", Assembly.GetExecutingAssembly().CodeBase);
-                regSubKey2.Close();
-                regKey.Close();
-            }
-            catch(Exception e)
-            {
-                // Failures are shown rather than thrown, so registration reports no error back to
-                // its caller.
-                MessageBox.Show(e.Message);
-            }
-
-
-        }
-
-        [ComUnregisterFunction()]
-        public static void UnregisterClass(string key )
-        {
-            // Strip HKEY_CLASSES_ROOT\ off of the incoming key as this is asumed by the unregister function.
-
-            try
-            {
-                StringBuilder sKey = new StringBuilder(key);
-                sKey.Replace(@"HKEY_CLASSES_ROOT\", "");
-
-            // Open HKCR\CLSID\{}\Control and remove the SubKey.
-                RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(sKey.ToString(), true);
-                // Passing false leaves no error when the subkey is already gone, so unregistering
-                // twice is harmless.
-                regKey.DeleteSubKey("Control", false);
-
-            // Open HKCR\CLSID\{}\InProcServer32, which had the registry value "CodeBase" added to it,
-            // and delete that registry value.
-                RegistryKey regSubKey = regKey.OpenSubKey("InprocServer32", true);
-                if (regSubKey != null)
-                {
-                    regSubKey.DeleteValue("CodeBase", false);
-                    regSubKey.Close();
-                }
-                regKey.Close();
-            }
-            catch (Exception e)
-            {
-                MessageBox.Show(e.Message);
-            }
-
-
-        }
-
-    }
-    /// <summary>
-    /// Carries a property name and its new value to event handlers.
-    /// </summary>
-    public class PropertyChangeEventArgs : EventArgs
-    {
-        public PropertyChangeEventArgs(string propertyName, Object newValue)
-        {
-            this.PropertyName = propertyName;
-            this.Result = newValue;
-        }
-
-        public string PropertyName
-        { get; internal set; }
-
-        public object Result
-        { get; internal set; }
-    }
-
-    public class OnScanEventArgs : PropertyChangeEventArgs
-    {
-        public OnScanEventArgs(string propertyName, Object newValue) :
-            base(propertyName, newValue) { }
-    }
-
-    public class OnVerificationEventArgs : PropertyChangeEventArgs
-    {
-        public OnVerificationEventArgs(string propertyName, Object newValue) :
-            base(propertyName, newValue) { }
-    }
+            _acttiveXImage = (ActXImageData)Marshal.PtrToStructure(_pBuf, this._acttiveXImage.GetType());
+            FileMappingNative.UnmapViewOfFile(_pBuf);
+            FileMappingNative.CloseHandle(hMap);
+            return true;
+         }
+         catch
+         {
+            return false;
+         }
+      }
+      #region "Overriden : OnPaint"
+      //Overridden OnPaint to display background image
+      protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
+      {
+         base.OnPaint(e);
+      }
+      #endregion
+   }
+   
 }
