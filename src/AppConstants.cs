@@ -48,9 +48,9 @@ namespace SOLNOTO.BioPlugIn
         /// <summary>
         /// All processes must use this exact string to refer to the same message.
         /// </summary>
-        internal const string MessageBroadcast = "WM_SCANNERSTATUS";
-        internal const string LpName = "{532405FD-4DCB-499f-A4BA-3176781344C1}";
+        internal const string ScannerStatusMessage = "WM_SCANNERSTATUS";
+        internal const string EngineMappingName = "{532405FD-4DCB-499f-A4BA-3176781344C1}";
         internal const string LocalMachineSubkey = @"SOFTWARE\solnoto";
-        internal const string ClienExeKey = "ClientINI";
+        internal const string ClientIniValueName = "ClientINI";
     }
 }

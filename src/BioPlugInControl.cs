@@ -193,7 +193,7 @@ namespace SOLNOTO.BioPlugIn
       {
          InitializeComponent();
          this.SentMessage = ImportedDLL.RegisterWindowMessage("e-Vigilance PlugIN");
-         this._windowsMessages.Add(new IntPtr((long)ImportedDLL.RegisterWindowMessage("WM_SCANNERSTATUS")));
+         this._windowsMessages.Add(new IntPtr((long)ImportedDLL.RegisterWindowMessage(AppConstants.ScannerStatusMessage)));
          try
          {
             SetDefaultImage();
@@ -241,7 +241,7 @@ namespace SOLNOTO.BioPlugIn
          {
             if (this.Handle == IntPtr.Zero)
                this.CreateControl();
-            SOLNOTO.BioPlugIn.ProcessOperaton.DoProcess(this, 1, action, ID, _errorMessage, 65535, this.SentMessage);
+            SOLNOTO.BioPlugIn.ProcessOperaton.DoProcess(this, 1, action, ID, _errorMessage, AppConstants.HWND_BROADCAST, this.SentMessage);
          }
          catch (Exception ex)
          {
@@ -640,10 +640,10 @@ namespace SOLNOTO.BioPlugIn
       {
          RegistryKey key;
          String inipath = new string(new char[100]);
-         key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\solnoto");
+         key = Registry.LocalMachine.OpenSubKey(AppConstants.LocalMachineSubkey);
          if (key == null)
             return false;
-         inipath = Convert.ToString(key.GetValue("ClientINI"));
+         inipath = Convert.ToString(key.GetValue(AppConstants.ClientIniValueName));
          key.Close();
          if (inipath.Contains("client.ini"))
             return true;
@@ -651,7 +651,7 @@ namespace SOLNOTO.BioPlugIn
       }
       public bool IsClientRunning()
       {
-         IntPtr hMMF = ImportedDLL.OpenFileMapping(ImportedDLL.FILE_MAP_READ, false, "{532405FD-4DCB-499f-A4BA-3176781344C1}");
+         IntPtr hMMF = ImportedDLL.OpenFileMapping(ImportedDLL.FILE_MAP_READ, false, AppConstants.EngineMappingName);
          if (hMMF == IntPtr.Zero)
          {
             ImportedDLL.CloseHandle(hMMF);
@@ -674,9 +674,9 @@ namespace SOLNOTO.BioPlugIn
          try
          {
             const int MAX_NAME = 100;
-            if (m.Msg == 132)
+            if (m.Msg == AppConstants.WM_NCHITTEST)
             {
-               m.Result = new IntPtr(-1);
+               m.Result = new IntPtr(AppConstants.HTTRANSPARENT);
                return;
             }
             StringBuilder CallBackID = new StringBuilder(MAX_NAME);

@@ -25,9 +25,7 @@ namespace SOLNOTO.BioPlugIn
                 string strRegData = string.Empty;
 
                 //Assign value to m_MapperWindow to get the handle.
-                String mapperWindow = "{532405FD-4DCB-499f-A4BA-3176781344C1}";
-                // Access value 4 asks for read access to the named mapping.
-                IntPtr m_MapperWindow = ImportedDLL.OpenFileMapping(4, false, mapperWindow);
+                IntPtr m_MapperWindow = ImportedDLL.OpenFileMapping(AppConstants.FILE_MAP_READ, false, AppConstants.EngineMappingName);
 
                 string ick = Convert.ToString(System.Guid.NewGuid());
                 int lastError = Marshal.GetLastWin32Error();
@@ -54,7 +52,7 @@ namespace SOLNOTO.BioPlugIn
                             si.wShowWindow = (short)6;
 
 
-                            key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\solnoto");
+                            key = Registry.LocalMachine.OpenSubKey(AppConstants.LocalMachineSubkey);
 
                             // The executable name is appended straight onto this value, so the
                             // stored install folder must end with a path separator.
