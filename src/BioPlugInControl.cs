@@ -30,7 +30,7 @@ namespace SOLNOTO.BioPlugIn
         public delegate void OnScanHandler(object sender, OnScanEventArgs data);
         public delegate void OnCacheHandler(object sender, OnCacheEventArgs data);
         string _errorMessage = string.Empty;
-        ActXImageData _acttiveXImage = new ActXImageData();
+        ActXImageData _activeXImage = new ActXImageData();
         IntPtr _pBuf = IntPtr.Zero;
         List<IntPtr> _windowsMessages = new List<IntPtr>();
         System.ComponentModel.IContainer components;
@@ -74,7 +74,7 @@ namespace SOLNOTO.BioPlugIn
       private System.Drawing.Image _defaultImageFV;
       private System.Drawing.Image _defaultImagePV;
       private System.Drawing.Image _capturedOriginalImage;
-      private Boolean _backroundSetComplete = false;
+      private Boolean _backgroundSetComplete = false;
       private string result;
       private bool showImage = false;
 
@@ -202,7 +202,7 @@ namespace SOLNOTO.BioPlugIn
          {
 
          }
-         if (!this._backroundSetComplete)
+         if (!this._backgroundSetComplete)
          {
             this.BackgroundImage = _defaultImageFP;
          }
@@ -221,17 +221,17 @@ namespace SOLNOTO.BioPlugIn
             if (result.Contains("FP"))
             {
                this.BackgroundImage = _defaultImageFP;
-               this._backroundSetComplete = true;
+               this._backgroundSetComplete = true;
             }
             else if (result.Contains("FV"))
             {
                this.BackgroundImage = _defaultImageFV;
-               this._backroundSetComplete = true;
+               this._backgroundSetComplete = true;
             }
             else if (result.Contains("PV"))
             {
                this.BackgroundImage = _defaultImagePV;
-               this._backroundSetComplete = true;
+               this._backgroundSetComplete = true;
             }
          }
       }
@@ -585,8 +585,8 @@ namespace SOLNOTO.BioPlugIn
          {
             if (ShowImage == true && _capturedOriginalImage != null)
             {
-               int resizeHeight = (int)((double)_acttiveXImage.iHeight * ((double)resolution/96));
-               int resizeWidth =  (int)((double)_acttiveXImage.iWidth * ((double)resolution/96));
+               int resizeHeight = (int)((double)_activeXImage.iHeight * ((double)resolution/96));
+               int resizeWidth =  (int)((double)_activeXImage.iWidth * ((double)resolution/96));
                Size saveImageSize = new Size();
                saveImageSize.Height = resizeHeight;
                saveImageSize.Width = resizeWidth;
@@ -829,15 +829,15 @@ namespace SOLNOTO.BioPlugIn
             {
                if (InitializeBioImage() == true)
                {
-                  if ((char)_acttiveXImage.pvImageData[0] != '\0' || (char)_acttiveXImage.fpImageData[0] != '\0')
+                  if ((char)_activeXImage.pvImageData[0] != '\0' || (char)_activeXImage.fpImageData[0] != '\0')
                   {
                      System.Drawing.Image myImage = null;
-                     if (_acttiveXImage.engineType == 15)
+                     if (_activeXImage.engineType == 15)
                      {
-                        int pad = (_acttiveXImage.iWidth * 3 + 3) & ~3;
-                        fixed (byte* map = &_acttiveXImage.fpImageData[0])
+                        int pad = (_activeXImage.iWidth * 3 + 3) & ~3;
+                        fixed (byte* map = &_activeXImage.fpImageData[0])
                         {
-                           myImage = new Bitmap(_acttiveXImage.iWidth, _acttiveXImage.iHeight, pad, System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(map)).Clone(new Rectangle(0, 0, _acttiveXImage.iWidth, _acttiveXImage.iHeight), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                           myImage = new Bitmap(_activeXImage.iWidth, _activeXImage.iHeight, pad, System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(map)).Clone(new Rectangle(0, 0, _activeXImage.iWidth, _activeXImage.iHeight), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                            if (_capturedOriginalImage != null)
                               _capturedOriginalImage.Dispose();
                            _capturedOriginalImage = myImage;
@@ -845,9 +845,9 @@ namespace SOLNOTO.BioPlugIn
                            myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
                         }
                      }
-                     else if (_acttiveXImage.engineType == 13)
+                     else if (_activeXImage.engineType == 13)
                      {
-                        System.IO.MemoryStream ms = new System.IO.MemoryStream(_acttiveXImage.pvImageData);
+                        System.IO.MemoryStream ms = new System.IO.MemoryStream(_activeXImage.pvImageData);
                         myImage = Image.FromStream(ms);
                         if (_capturedOriginalImage != null)
                            _capturedOriginalImage.Dispose();
@@ -856,13 +856,13 @@ namespace SOLNOTO.BioPlugIn
                         myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
 
                      }
-                     else if (_acttiveXImage.engineType == 14)
+                     else if (_activeXImage.engineType == 14)
                      {
                         myImage = this._defaultImageFV;
                      }
                      this.BackgroundImage = myImage;
-                     _acttiveXImage.fpImageData[0] = (byte)0;
-                     _acttiveXImage.pvImageData[0] = (byte)0;
+                     _activeXImage.fpImageData[0] = (byte)0;
+                     _activeXImage.pvImageData[0] = (byte)0;
                   }
                }
             }
@@ -883,22 +883,22 @@ namespace SOLNOTO.BioPlugIn
             {
                return false;
             }
-            this._acttiveXImage.fpImageData = new byte[421792];
-            this._acttiveXImage.pvImageData = new byte[308278];
+            this._activeXImage.fpImageData = new byte[421792];
+            this._activeXImage.pvImageData = new byte[308278];
 
-            this._acttiveXImage.iHeight = 0;
-            this._acttiveXImage.iWidth = 0;
-            this._acttiveXImage.ImageSize = 0;
-            this._acttiveXImage.iPadding = 0;
-            this._acttiveXImage.engineType = 0;
+            this._activeXImage.iHeight = 0;
+            this._activeXImage.iWidth = 0;
+            this._activeXImage.ImageSize = 0;
+            this._activeXImage.iPadding = 0;
+            this._activeXImage.engineType = 0;
             _pBuf = IntPtr.Zero;
-            _pBuf = FileMappingNative.MapViewOfFile(hMap, FileMapAccess.FILE_MAP_ALL_ACCESS, 0, 0, (uint)Marshal.SizeOf(this._acttiveXImage));
+            _pBuf = FileMappingNative.MapViewOfFile(hMap, FileMapAccess.FILE_MAP_ALL_ACCESS, 0, 0, (uint)Marshal.SizeOf(this._activeXImage));
             if (_pBuf == IntPtr.Zero)
             {
                FileMappingNative.CloseHandle(hMap);
                return false; // Unable to map view of file
             }
-            _acttiveXImage = (ActXImageData)Marshal.PtrToStructure(_pBuf, this._acttiveXImage.GetType());
+            _activeXImage = (ActXImageData)Marshal.PtrToStructure(_pBuf, this._activeXImage.GetType());
             FileMappingNative.UnmapViewOfFile(_pBuf);
             FileMappingNative.CloseHandle(hMap);
             return true;

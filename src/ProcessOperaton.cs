@@ -24,8 +24,8 @@ namespace SOLNOTO.BioPlugIn
                 IntPtr hIdentifyMWnd = IntPtr.Zero;
                 string strRegData = string.Empty;
 
-                //Assign value to m_MapperWindow to get the handle.
-                IntPtr m_MapperWindow = ImportedDLL.OpenFileMapping(AppConstants.FILE_MAP_READ, false, AppConstants.EngineMappingName);
+                //Assign value to hEngineMapping to get the handle.
+                IntPtr hEngineMapping = ImportedDLL.OpenFileMapping(AppConstants.FILE_MAP_READ, false, AppConstants.EngineMappingName);
 
                 string ick = Convert.ToString(System.Guid.NewGuid());
                 int lastError = Marshal.GetLastWin32Error();
@@ -38,10 +38,10 @@ namespace SOLNOTO.BioPlugIn
                     {
                         // A zero handle means the named mapping could not be opened, which is
                         // taken to mean the engine is not running yet, so it is started here.
-                        if (m_MapperWindow == IntPtr.Zero)
+                        if (hEngineMapping == IntPtr.Zero)
                         {
                             //Start the client
-                            String sClientArgs = new string('\0', 100);
+                            String sClientInstallDir = new string('\0', 100);
                             StartUpInfo si = new StartUpInfo();
                             ProcessInformation pi = new ProcessInformation();
 
@@ -56,12 +56,12 @@ namespace SOLNOTO.BioPlugIn
 
                             // The executable name is appended straight onto this value, so the
                             // stored install folder must end with a path separator.
-                            sClientArgs = key.GetValue("ClientInstallDir").ToString();
+                            sClientInstallDir = key.GetValue("ClientInstallDir").ToString();
                             key.Close();
-                            int iSize1 = sClientArgs.Length;
+                            int iSize1 = sClientInstallDir.Length;
 
                             int iLog = ("client.ini").Length;
-                            String sapp = sClientArgs;
+                            String sapp = sClientInstallDir;
                             sapp += ("SolnotoPlugIn.exe");
 
                             bool ret = ImportedDLL.CreateProcess(sapp, null, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero,
@@ -87,7 +87,7 @@ namespace SOLNOTO.BioPlugIn
                         {
                             // The mapping was opened only as a running check, so its handle is
                             // closed at once.
-                            ImportedDLL.CloseHandle(m_MapperWindow);
+                            ImportedDLL.CloseHandle(hEngineMapping);
                         }
                     }
                 }

@@ -15,7 +15,7 @@ namespace SOLNOTO.BioPlugIn.Tests
         public void Hosting_AsksTheEngineTypeAndKeepsItsDefaultImage()
         {
             Assert.Contains("GET 0", Requests);
-            Assert.Equal(true, Field("_backroundSetComplete"));
+            Assert.Equal(true, Field("_backgroundSetComplete"));
             Assert.Same(Field("_defaultImageFP"), Control.BackgroundImage);
         }
 
