@@ -193,7 +193,7 @@ namespace SOLNOTO.BioPlugIn
       {
          InitializeComponent();
          this.SentMessage = ImportedDLL.RegisterWindowMessage("e-Vigilance PlugIN");
-         this._windowsMessages.Add(new IntPtr((long)ImportedDLL.RegisterWindowMessage(AppConstants.ScannerStatusMessage)));
+         this._windowsMessages.Add(new IntPtr(ImportedDLL.RegisterWindowMessage(AppConstants.ScannerStatusMessage)));
          try
          {
             SetDefaultImage();
@@ -639,7 +639,7 @@ namespace SOLNOTO.BioPlugIn
       public bool IsClientInstalled()
       {
          RegistryKey key;
-         String inipath = new string(new char[100]);
+         String inipath;
          key = Registry.LocalMachine.OpenSubKey(AppConstants.LocalMachineSubkey);
          if (key == null)
             return false;
@@ -679,13 +679,7 @@ namespace SOLNOTO.BioPlugIn
                m.Result = new IntPtr(AppConstants.HTTRANSPARENT);
                return;
             }
-            StringBuilder CallBackID = new StringBuilder(MAX_NAME);
-            string Action = CallBackID.ToString();
-            string msgInHex = m.Msg.ToString();
-            double x;
-            bool Converted = double.TryParse(msgInHex, out x);
-            if (Converted)
-               Action = SOLNOTO.BioPlugIn.ProcessOperaton.GetActionFromMessage(ref m);
+            string Action = SOLNOTO.BioPlugIn.ProcessOperaton.GetActionFromMessage(ref m);
             StringBuilder name;
             switch (Action)
             {
@@ -808,13 +802,13 @@ namespace SOLNOTO.BioPlugIn
             int destWidth = (int)(sourceWidth * nPercent);
             int destHeight = (int)(sourceHeight * nPercent);
             System.Drawing.Bitmap b = new Bitmap(destWidth, destHeight);
-            b.SetResolution((float)shortResolution,(float)shortResolution);
-            Graphics g = Graphics.FromImage((Image)b);
+            b.SetResolution(shortResolution,shortResolution);
+            Graphics g = Graphics.FromImage(b);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             // Draw image with new width and height
             g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
             g.Dispose();
-            return (Image)b;
+            return b;
          }
          catch
          {
@@ -829,7 +823,7 @@ namespace SOLNOTO.BioPlugIn
             {
                if (InitializeBioImage() == true)
                {
-                  if ((char)_activeXImage.pvImageData[0] != '\0' || (char)_activeXImage.fpImageData[0] != '\0')
+                  if (_activeXImage.pvImageData[0] != 0 || _activeXImage.fpImageData[0] != 0)
                   {
                      System.Drawing.Image myImage = null;
                      if (_activeXImage.engineType == 15)
@@ -841,8 +835,7 @@ namespace SOLNOTO.BioPlugIn
                            if (_capturedOriginalImage != null)
                               _capturedOriginalImage.Dispose();
                            _capturedOriginalImage = myImage;
-                           Image.GetThumbnailImageAbort myCallBack = null;
-                           myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
+                           myImage = myImage.GetThumbnailImage(170, 204, null, IntPtr.Zero);
                         }
                      }
                      else if (_activeXImage.engineType == 13)
@@ -852,8 +845,7 @@ namespace SOLNOTO.BioPlugIn
                         if (_capturedOriginalImage != null)
                            _capturedOriginalImage.Dispose();
                         _capturedOriginalImage = myImage;
-                        Image.GetThumbnailImageAbort myCallBack = null;
-                        myImage = myImage.GetThumbnailImage(170, 204, myCallBack, IntPtr.Zero);
+                        myImage = myImage.GetThumbnailImage(170, 204, null, IntPtr.Zero);
 
                      }
                      else if (_activeXImage.engineType == 14)
@@ -861,8 +853,8 @@ namespace SOLNOTO.BioPlugIn
                         myImage = this._defaultImageFV;
                      }
                      this.BackgroundImage = myImage;
-                     _activeXImage.fpImageData[0] = (byte)0;
-                     _activeXImage.pvImageData[0] = (byte)0;
+                     _activeXImage.fpImageData[0] = 0;
+                     _activeXImage.pvImageData[0] = 0;
                   }
                }
             }
@@ -891,14 +883,13 @@ namespace SOLNOTO.BioPlugIn
             this._activeXImage.ImageSize = 0;
             this._activeXImage.iPadding = 0;
             this._activeXImage.engineType = 0;
-            _pBuf = IntPtr.Zero;
             _pBuf = FileMappingNative.MapViewOfFile(hMap, FileMapAccess.FILE_MAP_ALL_ACCESS, 0, 0, (uint)Marshal.SizeOf(this._activeXImage));
             if (_pBuf == IntPtr.Zero)
             {
                FileMappingNative.CloseHandle(hMap);
                return false; // Unable to map view of file
             }
-            _activeXImage = (ActXImageData)Marshal.PtrToStructure(_pBuf, this._activeXImage.GetType());
+            _activeXImage = (ActXImageData)Marshal.PtrToStructure(_pBuf, typeof(ActXImageData));
             FileMappingNative.UnmapViewOfFile(_pBuf);
             FileMappingNative.CloseHandle(hMap);
             return true;

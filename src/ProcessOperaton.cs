@@ -27,9 +27,6 @@ namespace SOLNOTO.BioPlugIn
                 //Assign value to hEngineMapping to get the handle.
                 IntPtr hEngineMapping = ImportedDLL.OpenFileMapping(AppConstants.FILE_MAP_READ, false, AppConstants.EngineMappingName);
 
-                string ick = Convert.ToString(System.Guid.NewGuid());
-                int lastError = Marshal.GetLastWin32Error();
-
                 // The engine is skipped only for "IS" with registration number "-1" and for "CE";
                 // every other action first makes sure the engine is running.
                 if (m_action != "IS" || registrationNo != "-1")
@@ -41,7 +38,7 @@ namespace SOLNOTO.BioPlugIn
                         if (hEngineMapping == IntPtr.Zero)
                         {
                             //Start the client
-                            String sClientInstallDir = new string('\0', 100);
+                            String sClientInstallDir;
                             StartUpInfo si = new StartUpInfo();
                             ProcessInformation pi = new ProcessInformation();
 
@@ -49,7 +46,7 @@ namespace SOLNOTO.BioPlugIn
                             // Flag 0x00000001 makes CreateProcess honour wShowWindow, and show
                             // value 6 starts the engine minimized.
                             si.dwFlags = 0x00000001;
-                            si.wShowWindow = (short)6;
+                            si.wShowWindow = 6;
 
 
                             key = Registry.LocalMachine.OpenSubKey(AppConstants.LocalMachineSubkey);
@@ -58,15 +55,11 @@ namespace SOLNOTO.BioPlugIn
                             // stored install folder must end with a path separator.
                             sClientInstallDir = key.GetValue("ClientInstallDir").ToString();
                             key.Close();
-                            int iSize1 = sClientInstallDir.Length;
-
-                            int iLog = ("client.ini").Length;
                             String sapp = sClientInstallDir;
                             sapp += ("SolnotoPlugIn.exe");
 
                             bool ret = ImportedDLL.CreateProcess(sapp, null, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero,
                   null, ref si, out pi);
-                            lastError = Marshal.GetLastWin32Error();
 
                             if (ret == false)
                             {
@@ -97,7 +90,7 @@ namespace SOLNOTO.BioPlugIn
                 hIdentifyMWnd = bpcThis.Handle;
 
                 IntPtr atom = ImportedDLL.GlobalAddAtom(registrationNo);
-                strRegData = m_action.ToString();
+                strRegData = m_action;
                 // The engine splits the action from the reply handle on this delimiter, so neither
                 // side may contain it.
                 strRegData += "[>REQID<]";//Delimiter
@@ -109,7 +102,7 @@ namespace SOLNOTO.BioPlugIn
                 // Both atoms go out in one broadcast: lParam carries the registration number and
                 // wParam carries the action joined to this control's window handle, so the engine
                 // can post its reply back to this window.
-                ImportedDLL.SendNotifyMessage((IntPtr)(int)HWND_BROADCAST, uidSentMessage, strAtom, atom);
+                ImportedDLL.SendNotifyMessage((IntPtr)HWND_BROADCAST, uidSentMessage, strAtom, atom);
 
             }
             catch
@@ -147,7 +140,7 @@ namespace SOLNOTO.BioPlugIn
 
             if (msgToAction.ContainsKey(m.Msg))
             {
-                return msgToAction[m.Msg].ToString();
+                return msgToAction[m.Msg];
             }
 
             return "";
